@@ -13,7 +13,7 @@ public static class Host
 {
     static readonly string[] buttons = { "play", "rreth", "katror", "trekend", "continue", "restart" };
 
-    public static Type controllerType = typeof(Butonat);
+    static Type controllerType;
     public static MonoBehaviour controller;
     public static Format format;
     public static GameObject start, gameOver, conti, player;
@@ -24,9 +24,9 @@ public static class Host
         Load(args.Length > 0 && args[0] == "Pergjithshem" ? typeof(Pergjithshem) : typeof(Butonat));
         Show();
         string line;
-        while ((line = Console.ReadLine()) != null && line.Trim() != "quit")
+        while ((line = Console.ReadLine()?.Trim()) != null && line != "quit")
         {
-            Run(line.Trim());
+            Run(line);
             Show();
         }
     }

@@ -192,8 +192,7 @@ namespace UnityEngine.SceneManagement
 
         public static void LoadScene(string sceneName)
         {
-            GameObject[] old = scene.ToArray();
-            foreach (GameObject obj in old)
+            foreach (GameObject obj in scene.ToArray())
                 Object.Destroy(obj);
             touching.Clear();
             Time.timeSinceLevelLoad = 0;
