@@ -54,6 +54,7 @@ public class Butonat : MonoBehaviour
     {
         rewardBasedVideo.OnAdFailedToLoad -= HandleRewardBasedVideoFailedToLoad;
         rewardBasedVideo.OnAdRewarded -= HandleRewardBasedVideoRewarded;
+        intAd.Destroy();
     }
 
     void LoadInterstatialAds()
@@ -194,13 +195,13 @@ public class Butonat : MonoBehaviour
     {
         // Instantiate appends "(Clone)" to the names. The matching shape scores one point and any
         // other known shape ends the round.
-        if (FindEnemy().name == "rreth(Clone)")
+        if (FindEnemy()?.name == "rreth(Clone)")
         {
             Destroy(FindEnemy());
             pike = pike + 1;
             Score();
         }
-        else if (FindEnemy().name == "katror(Clone)" || FindEnemy().name == "trekend(Clone)")
+        else if (FindEnemy()?.name == "katror(Clone)" || FindEnemy()?.name == "trekend(Clone)")
         {
             Gameover();
         }
@@ -209,13 +210,13 @@ public class Butonat : MonoBehaviour
 
     public void Katror()
     {
-        if (FindEnemy().name == "katror(Clone)")
+        if (FindEnemy()?.name == "katror(Clone)")
         {
             Destroy(FindEnemy());
             pike = pike + 1;
             Score();
         }
-        else if (FindEnemy().name == "rreth(Clone)" || FindEnemy().name == "trekend(Clone)")
+        else if (FindEnemy()?.name == "rreth(Clone)" || FindEnemy()?.name == "trekend(Clone)")
         {
             Gameover();
         }
@@ -224,13 +225,13 @@ public class Butonat : MonoBehaviour
 
     public void Trekend()
     {
-        if (FindEnemy().name == "trekend(Clone)")
+        if (FindEnemy()?.name == "trekend(Clone)")
         {
             Destroy(FindEnemy());
             pike = pike + 1;
             Score();
         }
-        else if (FindEnemy().name == "katror(Clone)" || FindEnemy().name == "rreth(Clone)")
+        else if (FindEnemy()?.name == "katror(Clone)" || FindEnemy()?.name == "rreth(Clone)")
         {
             Gameover();
         }

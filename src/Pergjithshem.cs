@@ -47,6 +47,7 @@ public class Pergjithshem: MonoBehaviour
     {
         rewardBasedVideo.OnAdFailedToLoad -= HandleRewardBasedVideoFailedToLoad;
         rewardBasedVideo.OnAdRewarded -= HandleRewardBasedVideoRewarded;
+        intAd.Destroy();
     }
 
     public void HandleRewardBasedVideoFailedToLoad(object sender, AdFailedToLoadEventArgs args)
@@ -181,13 +182,13 @@ public class Pergjithshem: MonoBehaviour
     {
         // Clone names carry the "(Clone)" suffix. A match scores a point, another known shape ends
         // the round, and any other name does nothing.
-        if (FindEnemy().name == "rreth(Clone)")
+        if (FindEnemy()?.name == "rreth(Clone)")
         {
             Destroy(FindEnemy());
             piket = piket + 1;
             Score();
         }
-        else if (FindEnemy().name == "katror(Clone)" || FindEnemy().name == "trekend(Clone)")
+        else if (FindEnemy()?.name == "katror(Clone)" || FindEnemy()?.name == "trekend(Clone)")
         {
             GameOver();
         }
@@ -196,13 +197,13 @@ public class Pergjithshem: MonoBehaviour
 
     public void Katror()
     {
-        if (FindEnemy().name == "katror(Clone)")
+        if (FindEnemy()?.name == "katror(Clone)")
         {
             Destroy(FindEnemy());
             piket = piket + 1;
             Score();
         }
-        else if (FindEnemy().name == "rreth(Clone)" || FindEnemy().name == "trekend(Clone)")
+        else if (FindEnemy()?.name == "rreth(Clone)" || FindEnemy()?.name == "trekend(Clone)")
         {
             GameOver();
         }
@@ -211,13 +212,13 @@ public class Pergjithshem: MonoBehaviour
 
     public void Trekend()
     {
-        if (FindEnemy().name == "trekend(Clone)")
+        if (FindEnemy()?.name == "trekend(Clone)")
         {
             Destroy(FindEnemy());
             piket = piket + 1;
             Score();
         }
-        else if (FindEnemy().name == "katror(Clone)" || FindEnemy().name == "rreth(Clone)")
+        else if (FindEnemy()?.name == "katror(Clone)" || FindEnemy()?.name == "rreth(Clone)")
         {
             GameOver();
         }

@@ -26,7 +26,7 @@ namespace GoogleMobileAds.Api
     // The stand-in's own base of both kinds of ad.
     public abstract class Ad
     {
-        bool loaded;
+        protected bool loaded;
 
         protected void Load(string adUnitId, Action failed)
         {
@@ -67,6 +67,12 @@ namespace GoogleMobileAds.Api
         public void LoadAd(AdRequest request)
         {
             Load(adUnitId, () => { });
+        }
+
+        // Releases the ad: it can no longer be shown.
+        public void Destroy()
+        {
+            loaded = false;
         }
     }
 

@@ -114,6 +114,8 @@ public class GameTests
         PlayToReach(controller);
         GameObject nearest = Shapes().OrderBy(Host.Distance).First();
         Host.Run(Nearest());
+        // The next shape is out of reach: a button does nothing.
+        controller.GetMethod("Trekend").Invoke(Host.controller, null);
         Assert.DoesNotContain(nearest, Shapes());
         Assert.Equal(Score(controller, 1), Host.score.text);
         Assert.False(Host.gameOver.activeSelf);
